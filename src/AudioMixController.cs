@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class AudioMixController : MonoBehaviour {
+
+	public AudioMixer mixer;
+	public List<AudioMixerSnapshot> Snapshots;
+	public float TransitionTime = 0.4f;
+
+	public void SetSnapshot(AudioMixerSnapshot name)
+	{
+		Debug.Log("TRANSITION TO SNAPSHOT: " + name.name);
+		// Weights every listed snapshot at zero except the chosen one at 1, so a snapshot missing
+		// from Snapshots leaves all weights at zero.
+		mixer.TransitionToSnapshots(Snapshots.ToArray(), Snapshots.Select(x=>x==name?1f:0f).ToArray(), TransitionTime);
+	}
+
+}
