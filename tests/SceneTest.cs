@@ -17,12 +17,30 @@ public abstract class SceneTest {
 		Probe.All.Clear();
 	}
 
-	protected static GameObject Make(string name, float x, float y, int layer = 0, float width = 0, float height = 0) {
+	protected static GameObject Make(string name, float x, float y, int layer = 0, float width = 0, float height = 0, bool trigger = false) {
 		var g = new GameObject(name) { layer = layer };
 		g.SetActive(false);
 		g.transform.position = new Vector3(x, y, 0);
-		if (width > 0) g.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+		if (width > 0) {
+			var box = g.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(width, height);
+			box.isTrigger = trigger;
+		}
 		return g;
+	}
+
+	/// <summary>A prefab whose copies Probe counts.</summary>
+	protected static GameObject ProbePrefab() {
+		var prefab = Host.Prefab("Shot");
+		prefab.AddComponent<Probe>();
+		return prefab;
+	}
+
+	/// <summary>Holds the button down for one frame.</summary>
+	protected static void Tap(string button) {
+		Input.SetButton(button, true);
+		Host.Step(1f / 60);
+		Input.SetButton(button, false);
 	}
 
 	/// <summary>The player: half extents 0.5 x 1 about its position, standing on Solid.</summary>
@@ -34,7 +52,9 @@ public abstract class SceneTest {
 		pc.Solid = 1 << Solid | 1 << Moving;
 		pc.MoveableGroundLayers = 1 << Moving;
 		pc.MaximumVelocity = new Vector2(5, 20);
-		g.AddComponent<PlayerInput>().HorizontalAcceleration = 10;
+		var input = g.AddComponent<PlayerInput>();
+		input.HorizontalAcceleration = 10;
+		input.HorizontalSkidDeceleration = 20;
 		return pc;
 	}
 

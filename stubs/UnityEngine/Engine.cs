@@ -20,7 +20,7 @@ namespace UnityEngine {
 		public static GameObject Prefab(string name) => new GameObject(name) { inScene = false };
 		public static void Reset() {
 			Engine.objects.Clear(); Engine.doomed.Clear(); Engine.routines.Clear(); Engine.invokes.Clear(); Engine.touching.Clear();
-			Engine.time = Engine.fixedTime = 0; Engine.frame = 0;
+			Engine.time = Engine.fixedTime = 0; Engine.delta = 0; Engine.frame = 0;
 			Input.axes.Clear(); Input.held.Clear(); PlayerPrefs.values.Clear();
 			Application.loadedLevel = 0;
 			Random.source = new System.Random(0);
