@@ -63,10 +63,8 @@ namespace UnityEngine {
 				Triggers();
 			}
 			Call("Update");
-			foreach (var r in routines.ToArray()) {
-				if (r.owner.gameObject.dead) r.done = true;
+			foreach (var r in routines.ToArray())
 				if (!r.done && r.frame != frame && time + 1e-6 >= r.until) Advance(r);
-			}
 			routines.RemoveAll(r => r.done);
 			foreach (var i in invokes.Where(i => time + 1e-6 >= i.at).ToArray()) {
 				invokes.Remove(i);
