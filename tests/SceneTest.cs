@@ -58,11 +58,7 @@ public abstract class SceneTest {
 		return pc;
 	}
 
-	protected static GameObject Ground(float x = 0, float y = -0.5f, float width = 40) {
-		var g = Make("Ground", x, y, Solid, width, 1);
-		g.SetActive(true);
-		return g;
-	}
+	protected static void Ground() => Make("Ground", 0, -0.5f, Solid, 40, 1).SetActive(true);
 }
 
 /// <summary>Counts the copies that Instantiate makes of a prefab that carries it.</summary>
