@@ -129,9 +129,9 @@ static class Program {
 		Play("comes down", 1);
 		Input.SetAxis("Horizontal", 0);
 		Play("stops", 1);
-		Input.SetButton("Fire 1", true);
+		Input.SetButton("Fire1", true);
 		Play("fires", 0.5f);
-		Input.SetButton("Fire 1", false);
+		Input.SetButton("Fire1", false);
 		Console.WriteLine($"[scene] loaded level {Application.loadedLevel}; music kept playing: {music.CurrentlyPlaying.isPlaying}");
 
 		void Play(string what, float seconds) {

@@ -12,7 +12,7 @@ public class PlayerAttack : MonoBehaviour
 	public float AttackFor = 0.25f;
 	public float Cooldown = 0.5f;
 	public string AnimatorAttacking = "IsAttacking";
-	public string FireButton = "Fire 1";
+	public string FireButton = "Fire1";
 
 	private PlatformerMecanimAnimator _animator;
 	private PlayerInput _input;

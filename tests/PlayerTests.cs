@@ -149,7 +149,7 @@ public class PlayerTests : SceneTest {
 	[Fact]
 	public void FireShowsTheStandingHitboxForAttackForAndSpawnsOneProjectilePerCooldown() {
 		var attack = Attacker(out var animator);
-		Tap("Fire 1");
+		Tap("Fire1");
 		Assert.True(attack.StandingAttack.activeSelf);
 		Assert.False(attack.DuckingAttack.activeSelf);
 		Assert.True(animator.GetBool("IsAttacking"));
@@ -158,10 +158,10 @@ public class PlayerTests : SceneTest {
 		Host.Run(0.3f);
 		Assert.False(attack.StandingAttack.activeSelf);
 		Assert.False(animator.GetBool("IsAttacking"));
-		Tap("Fire 1");
+		Tap("Fire1");
 		Assert.Single(Probe.All);
 		Host.Run(0.5f);
-		Tap("Fire 1");
+		Tap("Fire1");
 		Assert.Equal(2, Probe.All.Count);
 	}
 
@@ -173,7 +173,7 @@ public class PlayerTests : SceneTest {
 		Input.SetAxis("Horizontal", 0);
 		Input.SetAxis("Vertical", -1);
 		Host.Run(0.1f);
-		Tap("Fire 1");
+		Tap("Fire1");
 		Assert.True(attack.DuckingAttack.activeSelf);
 		Assert.False(attack.StandingAttack.activeSelf);
 		Assert.Equal(180f, Probe.All[0].transform.eulerAngles.y, 2);

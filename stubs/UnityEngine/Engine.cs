@@ -250,10 +250,13 @@ namespace UnityEngine {
 	public static class Input {
 		internal static Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static Dictionary<string, int> held = new Dictionary<string, int>();
-		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
+		// The input axes of a new project; reading any other name throws, as the engine does.
+		static readonly HashSet<string> defined = new HashSet<string> { "Horizontal", "Vertical", "Fire1", "Fire2", "Fire3", "Jump", "Mouse X", "Mouse Y", "Mouse ScrollWheel", "Submit", "Cancel" };
+		static string Defined(string name) => defined.Contains(name) ? name : throw new ArgumentException("Input Axis " + name + " is not setup.");
+		public static float GetAxis(string axisName) => axes.TryGetValue(Defined(axisName), out var v) ? v : 0;
 		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-		public static bool GetButton(string buttonName) => held.ContainsKey(buttonName);
-		public static bool GetButtonDown(string buttonName) => held.TryGetValue(buttonName, out var f) && f == Engine.frame;
+		public static bool GetButton(string buttonName) => held.ContainsKey(Defined(buttonName));
+		public static bool GetButtonDown(string buttonName) => held.TryGetValue(Defined(buttonName), out var f) && f == Engine.frame;
 		public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 		public static void SetButton(string buttonName, bool down) {
 			if (!down) held.Remove(buttonName);
