@@ -42,8 +42,9 @@ public class PlatformerTests : SceneTest {
 		Assert.Equal(2f, pc.transform.position.x, 2);
 	}
 
-	// The highest point of a jump with Jump held for the given time, and when the player is back down.
-	(float peak, float landed) Jump(float hold, float ceilingAt = 0) {
+	// The highest point of a jump with Jump held for the given time, the vertical speed when it was
+	// first reached, and when the player is back down.
+	(float peak, float speedAtPeak, float landed) Jump(float hold, float ceilingAt = 0) {
 		Host.Reset();
 		Ground();
 		if (ceilingAt > 0) Make("Ceiling", 0, ceilingAt + 0.5f, Solid, 4, 1).SetActive(true);
@@ -52,13 +53,13 @@ public class PlatformerTests : SceneTest {
 		pc.gameObject.SetActive(true);
 		Host.Run(0.1f);
 		Input.SetButton("Jump", true);
-		float peak = 0, t = 0;
+		float peak = 0, speedAtPeak = 0, t = 0;
 		for (; t < 3 && (t < 0.1f || !pc.isGrounded); t += 1f / 60) {
 			if (t >= hold) Input.SetButton("Jump", false);
 			Host.Step(1f / 60);
-			peak = Mathf.Max(peak, pc.transform.position.y);
+			if (pc.transform.position.y > peak) (peak, speedAtPeak) = (pc.transform.position.y, pc.Velocity.y);
 		}
-		return (peak, t);
+		return (peak, speedAtPeak, t);
 	}
 
 	[Fact]
@@ -68,7 +69,21 @@ public class PlatformerTests : SceneTest {
 		var capped = Jump(0.3f, 2.5f);
 		Assert.True(held.peak > tap.peak + 1);
 		Assert.InRange(capped.peak, 1.4f, 1.51f);
+		Assert.True(capped.speedAtPeak <= 0);
 		Assert.True(capped.landed < tap.landed);
+	}
+
+	[Fact]
+	public void AJumpHeldThroughAFrameWithoutAPhysicsStepKeepsItsStrength() {
+		Ground();
+		var pc = Player(0, 1);
+		pc.GetComponent<PlayerInput>().JumpSpeedAfterRelease = 2;
+		pc.gameObject.SetActive(true);
+		Host.Run(0.1f);
+		Input.SetButton("Jump", true);
+		Host.Step(0.001f);
+		Host.Step(0.001f);
+		Assert.Equal(10f, pc.Velocity.y);
 	}
 
 	[Fact]

@@ -30,6 +30,7 @@ namespace UnityEngine {
 	internal class Routine {
 		public MonoBehaviour owner;
 		public IEnumerator body;
+		public string name;
 		public int frame;
 		public double until;
 		public bool done;
@@ -124,8 +125,8 @@ namespace UnityEngine {
 				if (child.gameObject.active) Deactivate(child.gameObject);
 		}
 
-		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator body) {
-			var r = new Routine { owner = owner, body = body };
+		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator body, string name = null) {
+			var r = new Routine { owner = owner, body = body, name = name };
 			routines.Add(r);
 			Advance(r);
 			return new Coroutine();

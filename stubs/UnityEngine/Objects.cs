@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine {
 	public class Object {
@@ -116,8 +117,9 @@ namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken, started;
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);
-		// Only coroutines started by name stop by name, and this stand-in starts none by name.
-		public void StopCoroutine(string methodName) { }
+		public Coroutine StartCoroutine(string methodName) => Engine.StartRoutine(this, (IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null), methodName);
+		// Only coroutines started by name stop by name.
+		public void StopCoroutine(string methodName) => Engine.StopRoutines(r => r.owner == this && r.name == methodName);
 		public void StopAllCoroutines() => Engine.StopRoutines(r => r.owner == this);
 		public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Engine.time + time));
 	}

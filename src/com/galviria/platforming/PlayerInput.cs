@@ -73,10 +73,10 @@ namespace com.galviria.platforming {
             }
 
             if (!isJumping && platformController.isGrounded && Input.GetButton(JumpButton)) {
-                // Stopping by name only affects coroutines started by name; this one is started by
-                // IEnumerator, so the call does not halt it.
+                // Started by name, so stopping by name halts the boost of an earlier frame and only
+                // one runs.
                 StopCoroutine("JumpLongPress");
-                StartCoroutine(JumpLongPress());
+                StartCoroutine("JumpLongPress");
             }
 
             if (horizontal != 0.0f) {
@@ -92,8 +92,8 @@ namespace com.galviria.platforming {
 
         /// <summary>
         /// Holds upward speed at JumpStrength for up to JumpLongPressTime seconds while the button
-        /// stays held, then sets JumpSpeedAfterRelease, which makes jump height depend on press
-        /// length.
+        /// stays held, then sets JumpSpeedAfterRelease while still rising, which makes jump height
+        /// depend on press length.
         /// </summary>
         System.Collections.IEnumerator JumpLongPress() {
             var t = 0.0f;
@@ -107,7 +107,8 @@ namespace com.galviria.platforming {
                 }
                 t += Time.deltaTime;
             }
-            platformController.Velocity.y = JumpSpeedAfterRelease;
+            if (platformController.Velocity.y > 0.0f)
+                platformController.Velocity.y = JumpSpeedAfterRelease;
         }
     }
 }
