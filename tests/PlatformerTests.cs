@@ -212,6 +212,18 @@ public class PlatformerTests : SceneTest {
 	}
 
 	[Fact]
+	public void HasHitTestsTheBoxAtItsOffset() {
+		var body = Make("Body", 0, 0);
+		var bc = body.AddComponent<BaseCollider>();
+		bc.Bounds.Add(new BaseCollider.BoundsState { HitBounds = new Rect(-0.5f, 0, 0.5f, 1) });
+		body.SetActive(true);
+		Make("Right", 0.5f, 1, Enemies, 0.2f, 0.2f).SetActive(true);
+		Assert.False(bc.HasHit(1 << Enemies));
+		Make("Left", -1, 0, Enemies, 0.2f, 0.2f).SetActive(true);
+		Assert.True(bc.HasHit(1 << Enemies));
+	}
+
+	[Fact]
 	public void ANewBoundsStateChangesHitBoundsAndTellsThePlatformer() {
 		Ground();
 		var pc = Player(0, 1);

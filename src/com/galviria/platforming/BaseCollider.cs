@@ -97,13 +97,12 @@ namespace com.galviria.platforming {
 		}
 
 		void SetCorners() {
-			// Corners use xMax and yMax, so they mirror around the transform and include the
-			// rect's offset. Example: position (0.5,0) with size (1,1) gives xMax 1.5 and corners
-			// at ±1.5.
-			tl = new Vector2(-HitBounds.xMax,HitBounds.yMax);
+			// Corners lie one half extent either side of the rect's offset, on the box the gizmo
+			// draws. Example: position (0.5,0) with size (1,1) gives corners at x -0.5 and 1.5.
+			tl = new Vector2(HitBounds.x-HitBounds.width,HitBounds.yMax);
 			tr = new Vector2(HitBounds.xMax,HitBounds.yMax);
-			bl = new Vector2(-HitBounds.xMax,-HitBounds.yMax);
-			br = new Vector2(HitBounds.xMax,-HitBounds.yMax);
+			bl = new Vector2(HitBounds.x-HitBounds.width,HitBounds.y-HitBounds.height);
+			br = new Vector2(HitBounds.xMax,HitBounds.y-HitBounds.height);
 		}
 		
 	}
