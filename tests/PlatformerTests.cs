@@ -31,24 +31,28 @@ public class PlatformerTests : SceneTest {
 		Assert.Equal(0, crushed);
 	}
 
-	[Fact]
-	public void StopsAtAWall() {
+	[Theory]
+	[InlineData(0)]
+	[InlineData(0.5f)]
+	public void StopsAtAWallWithTheColliderFlushToIt(float offset) {
 		Ground();
 		Make("Wall", 3, 2, Solid, 1, 4).SetActive(true);
 		var pc = Player(0, 1);
+		pc.GetComponent<BaseCollider>().Bounds[0].HitBounds = new Rect(offset, 0, 0.5f, 1);
 		pc.gameObject.SetActive(true);
 		Input.SetAxis("Horizontal", 1);
 		Host.Run(2);
-		Assert.Equal(2f, pc.transform.position.x, 2);
+		Assert.Equal(2f - offset, pc.transform.position.x, 2);
 	}
 
 	// The highest point of a jump with Jump held for the given time, the vertical speed when it was
-	// first reached, and when the player is back down.
-	(float peak, float speedAtPeak, float landed) Jump(float hold, float ceilingAt = 0) {
+	// first reached, and when the player is back down. The offset raises the collider.
+	(float peak, float speedAtPeak, float landed) Jump(float hold, float ceilingAt = 0, float offset = 0) {
 		Host.Reset();
 		Ground();
 		if (ceilingAt > 0) Make("Ceiling", 0, ceilingAt + 0.5f, Solid, 4, 1).SetActive(true);
-		var pc = Player(0, 1);
+		var pc = Player(0, 1 - offset);
+		pc.GetComponent<BaseCollider>().Bounds[0].HitBounds = new Rect(0, offset, 0.5f, 1);
 		pc.GetComponent<PlayerInput>().JumpSpeedAfterRelease = 2;
 		pc.gameObject.SetActive(true);
 		Host.Run(0.1f);
@@ -71,6 +75,7 @@ public class PlatformerTests : SceneTest {
 		Assert.InRange(capped.peak, 1.4f, 1.51f);
 		Assert.True(capped.speedAtPeak <= 0);
 		Assert.True(capped.landed < tap.landed);
+		Assert.InRange(Jump(0.3f, 2.5f, 0.25f).peak, 1.15f, 1.26f);
 	}
 
 	[Fact]

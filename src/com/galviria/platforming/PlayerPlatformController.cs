@@ -89,11 +89,11 @@ namespace com.galviria.platforming {
 
         protected override void OnCeilingHit(RaycastHit2D hit) {
             Velocity.y = 0.0f;
-            transform.position = new Vector3(transform.position.x, hit.point.y - ColliderSize.y + ColliderOffset.y, transform.position.z);
+            transform.position = new Vector3(transform.position.x, hit.point.y - ColliderSize.y - ColliderOffset.y, transform.position.z);
         }
 
         protected override void OnWallHit(RaycastHit2D hit, int CollisionDirection) {
-            transform.position = new Vector3(hit.point.x + CollisionDirection * ColliderSize.x + ColliderOffset.x, transform.position.y, transform.position.z);
+            transform.position = new Vector3(hit.point.x + CollisionDirection * ColliderSize.x - ColliderOffset.x, transform.position.y, transform.position.z);
             Velocity.x = 0.0f;
         }
 
