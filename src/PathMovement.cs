@@ -7,8 +7,10 @@ public class PathMovement : MonoBehaviour
 {
     public void Reset()
     {
+        // Before Start there is no start point yet, as when the editor resets a new component.
+        if (ActualPath == null) return;
         t = 0;
-        transform.position = StartPosition;
+        transform.localPosition = StartPosition;
     }
 
     public void OnDrawGizmos()

@@ -11,11 +11,14 @@ public class LevelTests : SceneTest {
 	[InlineData(PathMovement.RepeatType.Snap, 2.5f, 0, 0, -1)]
 	public void PathMovementFollowsItsPathRepeatsFacesItsMotionAndResets(PathMovement.RepeatType repeat, float time, float x, float y, float facing) {
 		var g = Make("Mover", 10, 0);
+		g.transform.parent = Make("Track", 4, 0).transform;
 		var path = g.AddComponent<PathMovement>();
 		path.Path.AddRange(new[] { Vector2.zero, new Vector2(2, 0), new Vector2(2, 2) });
 		path.Repeat = repeat;
 		int ends = 0;
 		path.EndOfPath.AddListener(() => ends++);
+		path.Reset();
+		g.transform.parent.gameObject.SetActive(true);
 		g.SetActive(true);
 		Host.Run(0.5f);
 		Assert.Equal((11f, -1f, 0), ((float)System.Math.Round(g.transform.position.x, 2), g.transform.localScale.x, ends));
