@@ -127,7 +127,7 @@ namespace com.galviria.platforming {
 					// Hits while invulnerable neither restart invulnerability nor knock back. The
 					// knockback points against Direction.
 					if(!isInvulnerable && n > 0) {
-						StartCoroutine(MercyInvulnerability(false));
+						StartCoroutine(MercyInvulnerability(true));
 						if(Reaction.Velocity.magnitude > 0)
 						platformController.Velocity = new Vector2(-platformController.Direction*Reaction.Velocity.x,Reaction.Velocity.y);
 					}
