@@ -81,7 +81,7 @@ public class PlaneAI : MonoBehaviour {
 				// The delay comes before each shot, so the first volley fires ProjectileDelay
 				// after enable.
 				yield return new WaitForSeconds(ProjectileDelay);
-				var projectile = Instantiate(ProjectilePrefab, transform.position, Quaternion.Euler(ProjectileAngle));
+				Instantiate(ProjectilePrefab, transform.position, Quaternion.Euler(ProjectileAngle));
 			}
 			yield return new WaitForSeconds(ReloadTime);
 		}

@@ -69,7 +69,7 @@ public class PlayerAttack : MonoBehaviour
 		{
 			item.SetActive(true);
 
-			var attack = (GameObject) Instantiate(ProjectilePrefab, item.transform.position, item.transform.rotation);
+			var attack = Instantiate(ProjectilePrefab, item.transform.position, item.transform.rotation);
 
 		    if (platformController.Direction == -1)
 		    {

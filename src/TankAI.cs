@@ -69,7 +69,7 @@ public class TankAI : MonoBehaviour {
 		// A random delay of 0.2 to 1 s keeps tanks spawned together from firing in step.
 		yield return new WaitForSeconds(Random.Range(0.2f,1));
 		while(true) {
-			var projectile = Instantiate(ProjectilePrefab,transform.position,Quaternion.Euler(ProjectileAngle));
+			Instantiate(ProjectilePrefab,transform.position,Quaternion.Euler(ProjectileAngle));
 			yield return new WaitForSeconds(ReloadTime);
 		}
 	}

@@ -48,15 +48,13 @@ public class WanderingAI : MonoBehaviour {
 	{
 		int direction = 1;
 		float x = 0;
-		float deltaX = 0f;
 		Vector3 initialPosition = transform.position;
 
 		while (true) {
 			yield return null;
 			// x is an offset from the start position, bounced between MinX and MaxX. MinX should
 			// be at most 0, or the first frame snaps to MinX.
-			deltaX = Speed * Time.deltaTime * direction;
-			x += deltaX;
+			x += Speed * Time.deltaTime * direction;
 			if (x > MaxX) {
 				direction = -1;
 				x = MaxX;

@@ -60,7 +60,7 @@ namespace com.galviria.platforming {
 			Gizmos.color = Color.white;
 			foreach(var b in Bounds) {
 				Gizmos.color = (b.Name == this.CurrentBoundsState) ? Color.white : b.debugColor;
-				Gizmos.DrawWireCube(transform.position+(Vector3)(b.HitBounds.position),(Vector3)(b.HitBounds.size*2f));
+				Gizmos.DrawWireCube(transform.position+(Vector3)(b.HitBounds.position),b.HitBounds.size*2f);
 			}
 		}	
 		public bool HasHit(LayerMask mask) {

@@ -91,7 +91,7 @@ namespace com.galviria.platforming {
 		public float ForwardTestFactor = 0.75f;
 		
 		Vector3[] originOffsets = new Vector3[] {
-			new Vector3(0,0,0)
+			Vector3.zero
 		};
 
 		bool DownTest(float Scale = 1.1f) {
