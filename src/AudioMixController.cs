@@ -9,12 +9,12 @@ public class AudioMixController : MonoBehaviour {
 	public List<AudioMixerSnapshot> Snapshots;
 	public float TransitionTime = 0.4f;
 
-	public void SetSnapshot(AudioMixerSnapshot name)
+	public void SetSnapshot(AudioMixerSnapshot snapshot)
 	{
-		Debug.Log("TRANSITION TO SNAPSHOT: " + name.name);
+		Debug.Log("TRANSITION TO SNAPSHOT: " + snapshot.name);
 		// Weights every listed snapshot at zero except the chosen one at 1, so a snapshot missing
 		// from Snapshots leaves all weights at zero.
-		mixer.TransitionToSnapshots(Snapshots.ToArray(), Snapshots.Select(x=>x==name?1f:0f).ToArray(), TransitionTime);
+		mixer.TransitionToSnapshots(Snapshots.ToArray(), Snapshots.Select(x=>x==snapshot?1f:0f).ToArray(), TransitionTime);
 	}
 
 }

@@ -33,10 +33,10 @@ namespace com.galviria.platforming {
 			[Tooltip("Disable player input to the Platform controller (seconds)")]
 			public float DisableControlsFor = 0.5f;
 
-			internal void Flash(bool p)
+			internal void Flash(bool isOn)
 			{
 				if(GameObjectToFlash != null) {
-					GameObjectToFlash.SetActive(p);
+					GameObjectToFlash.SetActive(isOn);
 				}
 			}
 		}
