@@ -93,14 +93,14 @@ namespace UnityEngine {
 				if (mb.started && Runs(mb)) Send(mb, message);
 		}
 
-		internal static void Send(Component c, string message, params object[] args) {
+		internal static object Send(Component c, string message, params object[] args) {
 			var type = c.GetType();
 			if (!methods.TryGetValue((type, message), out var m)) {
 				for (var t = type; m == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 					m = t.GetMethod(message, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				methods[(type, message)] = m;
 			}
-			m?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
+			return m?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
 		}
 
 		// Awake once, then OnEnable, for a component whose object is active in the scene.
